@@ -29,29 +29,38 @@ namespace BririNo
                 Application.EnableVisualStyles();
                 ShowSplashForm();
 
-                MainForm form = WindowTrackerForm.Active.CreateForm();
-                form.ShowDataProviderSelection(args);
-                try
+                if (Start(args) != null)
                 {
-                    if (!form.ProcessCommandLine(args))
-                    {
-                        return;
-                    }
-                }
-                catch (Exception ex)
-                {
-                    form.HandleException(ex);
-                }
-
-                if (WindowTrackerForm.Active.Forms.Count > 0)
-                {
-                    if (!form.IsDisposed && !form.Visible)
-                    {
-                        form.Show();
-                    }
                     Application.Run();
                 }
             }
+        }
+
+        /// <summary>
+        /// Makes the first window, lets the user choose data sources and applies the command line.
+        /// Returns null when the program has nothing left to show.
+        /// </summary>
+        internal static MainForm Start(string[] args)
+        {
+            MainForm form = WindowTrackerForm.Active.CreateForm();
+            form.ShowDataProviderSelection(args);
+            try
+            {
+                if (!form.ProcessCommandLine(args))
+                {
+                    return null;
+                }
+            }
+            catch (Exception ex)
+            {
+                form.HandleException(ex);
+            }
+
+            if (!form.IsDisposed && !form.Visible)
+            {
+                form.Show();
+            }
+            return WindowTrackerForm.Active.Forms.Count > 0 ? form : null;
         }
 
         private static void ShowSplashForm()

@@ -137,7 +137,7 @@ namespace BririNo
         private void Forget(MainForm form)
         {
             Release(form);
-            if (_forms.Remove(form) && _forms.Count == 0)
+            if (_forms.Remove(form) && _forms.Count == 0 && Application.MessageLoop)
             {
                 Application.ExitThread();
             }
