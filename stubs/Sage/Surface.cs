@@ -492,9 +492,9 @@ namespace Sage.Reporting.Engine.UserInterface
             int pages = Math.Max(1, (int)Math.Ceiling(sections.Sum(s => s.Dimension.Height) / PageHeight));
             _busy = true;
             _abort = false;
-            SetEngineState(ExecutionEngineState.Step.PossiblyIncomplete);
             status?.SetImage(BusyImage);
             status?.SetAllowCancel(true);
+            SetEngineState(ExecutionEngineState.Step.PossiblyIncomplete);
             try
             {
                 for (int page = 1; page <= pages; page++)

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using BririNo;
+using DevComponents.DotNetBar;
 using Microsoft.Win32;
 using Sage.Query.Engine;
 
@@ -62,6 +63,13 @@ namespace Report.Tests
                 timer.Start();
                 return job();
             }
+        }
+
+        /// <summary>Clicks the menu or status-bar item as a user would.</summary>
+        protected static void Click(MainForm form, string item)
+        {
+            BaseItem menuItem = Get<DotNetBarManager>(form, "dotNetBarManager").GetItem(item, true);
+            ((ToolStripItem)typeof(BaseItem).GetProperty("Strip", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(menuItem)).PerformClick();
         }
 
         protected static T Get<T>(object target, string field)

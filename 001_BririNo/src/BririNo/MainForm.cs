@@ -456,8 +456,9 @@ namespace BririNo
         /// <summary>
         /// Applies a command line to this window, whether it came from startup or from another
         /// copy. Switches run in the order given, so an environment switch only changes the
-        /// provider chosen by a library switch that comes before it. A bare argument, or a filename
-        /// or print switch, sets the report to open; when several appear, the last one wins.
+        /// provider chosen by a library switch that comes before it. A bare argument or a filename
+        /// switch sets the report to open, and a print switch the report to print; when several
+        /// appear, the last one wins.
         /// Returns false only when the new-report wizard is cancelled.
         /// </summary>
         internal bool ProcessCommandLine(string[] args)
@@ -466,6 +467,7 @@ namespace BririNo
             IDataProvider commandLineDataProvider = null;
             bool showSplashScreen = false;
             bool payNow = false;
+            bool print = false;
             string strFilename = string.Empty;
 
             // A single argument of the form "@path" is replaced by the contents of that file,
@@ -574,6 +576,7 @@ namespace BririNo
                         case CommandLineOption.Filename:
                         case CommandLineOption.Print:
                             strFilename = strArg.Substring(2);
+                            print = option == CommandLineOption.Print;
 
                             break;
 
@@ -619,14 +622,20 @@ namespace BririNo
                 else
                 {
                     strFilename = strArg;
+                    print = false;
                 }
             }
 
             // The file is opened only after every switch has been read, so provider and alias
             // switches apply no matter where the filename appears. OpenFile may return a different
             // window, or null when the file is locked, and that decides which window is brought to
-            // the front.
-            if (!String.IsNullOrEmpty(strFilename))
+            // the front. A file to print is printed in its own window, which then closes.
+            if (print)
+            {
+                designSurface.InvokeCommand(DesignSurface.Commands.Print, strFilename);
+                formToShow = null;
+            }
+            else if (!String.IsNullOrEmpty(strFilename))
             {
                 IReportFile reportFile = ReportFileIOFactory.CreateReportFile(strFilename, commandLineDataProvider);
                 formToShow = OpenFile(commandLineDataProvider, showSplashScreen, reportFile);
@@ -1733,8 +1742,7 @@ namespace BririNo
         private object RecentFile_ClickWorker(object args)
         {
             IReportFile reportFile = ReportFileIOFactory.CreateReportFile(args as string, fileExplorer.DataProviderInstance);
-            OpenFile(ActiveDataProvider, false, reportFile);
-            return null;
+            return OpenFile(ActiveDataProvider, false, reportFile);
         }
 
         private void RefreshView()
@@ -1970,7 +1978,8 @@ namespace BririNo
                 MainForm formToShow = WindowTrackerForm.Active.CreateForm();
                 formToShow.ActiveDataProvider = ActiveDataProvider;
                 ProcessInvokeCommandResult(formToShow, DesignSurface.Commands.NewReport, args);
-                formToShow.ShowDesignComponents(true);
+                if (!formToShow.IsDisposed)
+                    formToShow.ShowDesignComponents(true);
             }
         }
 
@@ -2076,7 +2085,7 @@ namespace BririNo
                     return;
                 }
 
-                OpenFile(ActiveDataProvider, false, reportFile);
+                OpenFile(ActiveDataProvider, false, reportFile)?.BringToFrontOfAll();
                 RefreshView();
             }
             finally
@@ -2169,7 +2178,8 @@ namespace BririNo
                 MainForm formToShow = WindowTrackerForm.Active.CreateForm();
                 formToShow.ShowDesignComponents(true);
                 ProcessInvokeCommandResult(formToShow, DesignSurface.Commands.Import, null);
-                formToShow.ShowDesignComponents(true);
+                if (!formToShow.IsDisposed)
+                    formToShow.ShowDesignComponents(true);
             }
         }
 
