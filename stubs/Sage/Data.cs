@@ -161,7 +161,7 @@ namespace Sage.Query.Engine
 
         public static DataSourceRegistry Current
         {
-            get { return _current ?? (_current = new DataSourceRegistry(ConfigurationManager.AppSettings["DataSourcesFile"])); }
+            get { return _current ?? (_current = new DataSourceRegistry(AppSettings.Get("DataSourcesFile"))); }
             set { _current = value; }
         }
 

@@ -6,6 +6,7 @@ using System.Configuration;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 using Sage.Designer.Model;
 using Sage.Query.Engine;
 using Sage.Query.Engine.Model.DataProvider;
@@ -13,6 +14,21 @@ using Sage.Reporting.Services;
 
 namespace Sage.Reporting.Services
 {
+    /// <summary>
+    /// The program's appSettings as its config file holds them now, so that a change applies
+    /// while the program runs; a key the file lacks comes from the loaded configuration.
+    /// </summary>
+    public static class AppSettings
+    {
+        public static string Get(string key)
+        {
+            string file = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
+            XElement setting = File.Exists(file) ? XDocument.Load(file).Descendants("appSettings").Elements("add")
+                .FirstOrDefault(a => (string)a.Attribute("key") == key) : null;
+            return setting == null ? ConfigurationManager.AppSettings[key] : (string)setting.Attribute("value");
+        }
+    }
+
     public enum PathType { ReportingPath }
 
     public enum PathOperation { SaveReport }
@@ -181,7 +197,7 @@ namespace Sage.Reporting.Engine
 
         public bool DataSourceEditing
         {
-            get { return !string.Equals(ConfigurationManager.AppSettings["DataSourceEditing"], "false", StringComparison.OrdinalIgnoreCase); }
+            get { return !string.Equals(AppSettings.Get("DataSourceEditing"), "false", StringComparison.OrdinalIgnoreCase); }
         }
 
         public string DataSourceSelected { get; set; }

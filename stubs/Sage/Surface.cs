@@ -14,6 +14,7 @@ using Sage.Query.Engine;
 using Sage.Query.Engine.Model;
 using Sage.Query.Engine.Model.DataProvider;
 using Sage.Reporting.Engine.Model;
+using Sage.Reporting.Services;
 using Sage.Xml;
 using ReportModel = Sage.Reporting.Engine.Model.Report;
 
@@ -234,6 +235,7 @@ namespace Sage.Reporting.Engine.UserInterface
             get { return this; }
         }
 
+        /// <summary>The data sources to offer; names that are not registered (none chosen yet) leave all on offer.</summary>
         public void SetDataSourceSelection(List<string> names)
         {
             _dataSourceSelection = names;
@@ -242,7 +244,7 @@ namespace Sage.Reporting.Engine.UserInterface
         public void InitializeDataSourceSelection(string defaultName)
         {
             string name = DataSourceRegistry.Current.Contains(defaultName) ? defaultName
-                : (_dataSourceSelection ?? DataSourceRegistry.Current.RegisteredNames.ToList()).FirstOrDefault();
+                : (_dataSourceSelection ?? new List<string>()).Where(DataSourceRegistry.Current.Contains).Concat(DataSourceRegistry.Current.RegisteredNames).FirstOrDefault();
             ActiveDataProvider = name == null ? null : DataSourceRegistry.Current[name];
         }
 
@@ -424,7 +426,7 @@ namespace Sage.Reporting.Engine.UserInterface
                 case Commands.Print:
                     if (_report != null)
                     {
-                        Render(ConfigurationManager.AppSettings["PrintFolder"] ?? Path.Combine(Path.GetTempPath(), "Printed"));
+                        Render(AppSettings.Get("PrintFolder") ?? Path.Combine(Path.GetTempPath(), "Printed"));
                     }
                     return true;
                 case Commands.Designer:

@@ -30,10 +30,42 @@ namespace Sage.UI
     }
 
     /// <summary>The active colour scheme; its base (Blue, Gray or Black) comes from the
-    /// appSetting "ColorScheme".</summary>
+    /// appSetting "ColorScheme", and a change to the config file while the program runs applies.</summary>
     public class SchemeManager
     {
-        private Color _base = Color.FromName(ConfigurationManager.AppSettings["ColorScheme"] ?? "Blue");
+        private Color _base = ReadSetting();
+        private readonly FileSystemWatcher _watcher;
+
+        private SchemeManager()
+        {
+            string config = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
+            System.Threading.SynchronizationContext ui = System.Threading.SynchronizationContext.Current;
+            if (ui != null && File.Exists(config))
+            {
+                _watcher = new FileSystemWatcher(Path.GetDirectoryName(config), Path.GetFileName(config)) { EnableRaisingEvents = true };
+                _watcher.Changed += (s, e) => ui.Post(state => ReadConfigFile(), null);
+            }
+        }
+
+        private static Color ReadSetting()
+        {
+            return Color.FromName(AppSettings.Get("ColorScheme") ?? "Blue");
+        }
+
+        private void ReadConfigFile()
+        {
+            try
+            {
+                if (ReadSetting() != _base)
+                {
+                    ColorSchemeBase = ReadSetting();
+                }
+            }
+            catch (Exception ex) when (ex is IOException || ex is System.Xml.XmlException)
+            {
+                // The file is still being written; the next change reads it again.
+            }
+        }
 
         public static SchemeManager Active { get; } = new SchemeManager();
 
@@ -47,6 +79,16 @@ namespace Sage.UI
                 _base = value;
                 StandardForm.Managers.ForEach(UpdateColorScheme);
                 ColorSchemeChanged?.Invoke(this, EventArgs.Empty);
+                StandardForm.Managers.ForEach(m => Repaint(m.ParentForm));
+            }
+        }
+
+        private static void Repaint(Control control)
+        {
+            control.Invalidate();
+            foreach (Control child in control.Controls)
+            {
+                Repaint(child);
             }
         }
 
@@ -139,7 +181,7 @@ namespace Sage.Reporting.Engine.UserInterface
             strip.Items.Add(new ToolStripButton(text, null, (s, e) => handler()?.Invoke(this, EventArgs.Empty)) { Name = text });
         }
 
-        /// <summary>The data sources offered; all registered ones when null.</summary>
+        /// <summary>The data sources offered; all registered ones when it names none of them.</summary>
         public List<string> DataSourceSelectionSubset { get; set; }
 
         public string DataProvider
@@ -169,7 +211,8 @@ namespace Sage.Reporting.Engine.UserInterface
         public void Initialize(string defaultDataSource)
         {
             _sources.Items.Clear();
-            foreach (string name in DataSourceRegistry.Current.RegisteredNames.Where(n => DataSourceSelectionSubset == null || DataSourceSelectionSubset.Contains(n)))
+            List<string> subset = (DataSourceSelectionSubset ?? new List<string>()).Where(DataSourceRegistry.Current.Contains).ToList();
+            foreach (string name in DataSourceRegistry.Current.RegisteredNames.Where(n => subset.Count == 0 || subset.Contains(n)))
             {
                 _sources.Items.Add(name);
             }
