@@ -111,10 +111,22 @@ namespace DevComponents.DotNetBar
             ItemStyle style = _mouseOver && Enabled ? StyleMouseOver : Style;
             Color fore = Enabled ? (style.ForeColor.Color.IsEmpty ? Style.ForeColor.Color : style.ForeColor.Color) : SystemColors.GrayText;
             Rectangle text = new Rectangle(bounds.X + Style.MarginLeft, bounds.Y, bounds.Width - Style.MarginLeft - Style.MarginRight, bounds.Height);
+            Font font = style.Font ?? Style.Font ?? Font;
             using (Brush brush = new SolidBrush(fore.IsEmpty ? ForeColor : fore))
             using (StringFormat format = new StringFormat { LineAlignment = Style.LineAlignment, Trimming = StringTrimming.EllipsisCharacter })
             {
-                e.Graphics.DrawString(Text, style.Font ?? Style.Font ?? Font, brush, text, format);
+                e.Graphics.DrawString(Text, font, brush, text, format);
+                if (font.Underline)
+                {
+                    // Drawn here, as not every graphics library underlines by itself.
+                    SizeF size = e.Graphics.MeasureString(Text, font, text.Width, format);
+                    float top = Style.LineAlignment == StringAlignment.Near ? text.Top
+                        : Style.LineAlignment == StringAlignment.Far ? text.Bottom - size.Height : text.Top + (text.Height - size.Height) / 2;
+                    using (Pen pen = new Pen(brush))
+                    {
+                        e.Graphics.DrawLine(pen, text.Left, top + size.Height - 2, text.Left + size.Width, top + size.Height - 2);
+                    }
+                }
             }
         }
     }
