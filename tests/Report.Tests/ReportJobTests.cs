@@ -102,6 +102,20 @@ namespace Report.Tests
         }
 
         [Fact]
+        public void WizardSwitchCreatesAReportAndACancelEndsTheStart()
+        {
+            Assert.Null(Answer(() => Program.Start(new[] { "-W2,5" }), d => DialogResult.Cancel));
+            MainForm form = Answer(() => Program.Start(new[] { "-W2,5" }), d =>
+            {
+                Dialogs.Add(d.Controls.OfType<Label>().Single().Text);
+                return DialogResult.OK;
+            });
+            Assert.Contains("Group 2, type 5", Dialogs);
+            Assert.Equal("New report", Surface(form).Report.Name);
+            Assert.True(Surface(form).Visible);
+        }
+
+        [Fact]
         public void SaveAndSaveAllWriteTheEngineFormat()
         {
             string report = WriteReport("Plain.rpx"), other = WriteReport("Other.rpx");
