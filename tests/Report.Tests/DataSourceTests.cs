@@ -15,16 +15,6 @@ namespace Report.Tests
     {
         private const string Provider = "Sage.Query.Engine.Model.DataProvider.FolderDataProvider";
 
-        private static DesignSurface Surface(MainForm form)
-        {
-            return Get<DesignSurface>(form, "designSurface");
-        }
-
-        private static BaseItem Item(MainForm form, string name)
-        {
-            return Get<DotNetBarManager>(form, "dotNetBarManager").GetItem(name, true);
-        }
-
         [Fact]
         public void ChoosingAnotherSourceChangesProviderBatchButtonAndHelpLinks()
         {

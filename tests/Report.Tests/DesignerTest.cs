@@ -72,6 +72,16 @@ namespace Report.Tests
             ((ToolStripItem)typeof(BaseItem).GetProperty("Strip", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(menuItem)).PerformClick();
         }
 
+        protected static Sage.Reporting.Engine.UserInterface.DesignSurface Surface(MainForm form)
+        {
+            return Get<Sage.Reporting.Engine.UserInterface.DesignSurface>(form, "designSurface");
+        }
+
+        protected static BaseItem Item(MainForm form, string name)
+        {
+            return Get<DotNetBarManager>(form, "dotNetBarManager").GetItem(name, true);
+        }
+
         protected static T Get<T>(object target, string field)
         {
             return (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);

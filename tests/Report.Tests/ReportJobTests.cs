@@ -14,16 +14,6 @@ namespace Report.Tests
 {
     public class ReportJobTests : DesignerTest
     {
-        private static DesignSurface Surface(MainForm form)
-        {
-            return Get<DesignSurface>(form, "designSurface");
-        }
-
-        private static BaseItem Item(MainForm form, string name)
-        {
-            return Get<DotNetBarManager>(form, "dotNetBarManager").GetItem(name, true);
-        }
-
         private static void ClickExplorer(MainForm form, string file, string button)
         {
             TreeView tree = form.fileExplorer.Controls.OfType<TreeView>().Single();
