@@ -342,8 +342,11 @@ namespace Sage.Reporting.Engine.UserInterface
             }
             Button ok = new Button { Text = "OK", Dock = DockStyle.Bottom };
             ok.Click += (s, e) => { Save(doc); DialogResult = DialogResult.OK; };
+            Button cancel = new Button { Text = "Cancel", Dock = DockStyle.Bottom, DialogResult = DialogResult.Cancel };
             Controls.Add(_grid);
             Controls.Add(ok);
+            Controls.Add(cancel);
+            CancelButton = cancel;
         }
 
         private static XDocument ReadFile()

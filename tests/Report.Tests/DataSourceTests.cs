@@ -61,7 +61,7 @@ namespace Report.Tests
             Answer(() => { Click(form, MainForm.Commands.DataSources); return 0; }, dialog =>
             {
                 dialog.Controls.OfType<DataGridView>().Single().Rows[0].Cells[2].Value = "Moved";
-                dialog.Controls.OfType<Button>().Single().PerformClick();
+                dialog.Controls.OfType<Button>().Single(b => b.Text == "OK").PerformClick();
                 return DialogResult.OK;
             });
 
