@@ -57,8 +57,8 @@ namespace DevComponents.DotNetBar
 
     public class DotNetBarManager : Component
     {
-        private readonly ItemsCollection _items = new ItemsCollection();
-        private readonly BarsCollection _bars = new BarsCollection();
+        private readonly NamedCollection<BaseItem> _items = new NamedCollection<BaseItem>(i => i.Name);
+        private readonly NamedCollection<Bar> _bars = new NamedCollection<Bar>(b => b.Name);
         private Form _parentForm;
 
         public DotNetBarManager()
@@ -96,8 +96,8 @@ namespace DevComponents.DotNetBar
         }
         public bool IsDefinitionLoaded { get; private set; }
         public bool IsDisposed { get; private set; }
-        public ItemsCollection Items { get { return _items; } }
-        public BarsCollection Bars { get { return _bars; } }
+        public NamedCollection<BaseItem> Items { get { return _items; } }
+        public NamedCollection<Bar> Bars { get { return _bars; } }
 
         public Form ParentForm
         {
@@ -290,15 +290,22 @@ namespace DevComponents.DotNetBar
         }
     }
 
-    public class ItemsCollection : IEnumerable
+    /// <summary>Items or bars, found by name.</summary>
+    public class NamedCollection<T> : IEnumerable where T : class
     {
-        private readonly List<BaseItem> _items = new List<BaseItem>();
+        private readonly List<T> _list = new List<T>();
+        private readonly Func<T, string> _name;
 
-        public int Count { get { return _items.Count; } }
-
-        public BaseItem this[string name]
+        internal NamedCollection(Func<T, string> name)
         {
-            get { return _items.Find(i => i.Name == name); }
+            _name = name;
+        }
+
+        public int Count { get { return _list.Count; } }
+
+        public T this[string name]
+        {
+            get { return _list.Find(i => _name(i) == name); }
         }
 
         public bool Contains(string name)
@@ -306,39 +313,14 @@ namespace DevComponents.DotNetBar
             return this[name] != null;
         }
 
-        public void Add(BaseItem item)
+        public void Add(T item)
         {
-            _items.Add(item);
+            _list.Add(item);
         }
 
         public IEnumerator GetEnumerator()
         {
-            return _items.GetEnumerator();
-        }
-    }
-
-    public class BarsCollection : IEnumerable
-    {
-        private readonly List<Bar> _bars = new List<Bar>();
-
-        public Bar this[string name]
-        {
-            get { return _bars.Find(b => b.Name == name); }
-        }
-
-        public bool Contains(string name)
-        {
-            return this[name] != null;
-        }
-
-        internal void Add(Bar bar)
-        {
-            _bars.Add(bar);
-        }
-
-        public IEnumerator GetEnumerator()
-        {
-            return _bars.GetEnumerator();
+            return _list.GetEnumerator();
         }
     }
 }

@@ -52,6 +52,12 @@ namespace Sage.Designer
             }
         }
 
+        /// <summary>The host's status bar, which serves the designer's status calls too.</summary>
+        private Sage.Designer.Model.IStatusBarService Status
+        {
+            get { return _outer.GetService(typeof(Sage.Reporting.Engine.UserInterface.IStatusBarService)) as Sage.Designer.Model.IStatusBarService; }
+        }
+
         internal void UpdateSize()
         {
             Visible = Report != null;
@@ -89,7 +95,7 @@ namespace Sage.Designer
         protected override void OnMouseMove(MouseEventArgs e)
         {
             base.OnMouseMove(e);
-            Sage.Designer.Model.IStatusBarService status = _outer.GetService(typeof(Sage.Reporting.Engine.UserInterface.IStatusBarService)) as Sage.Designer.Model.IStatusBarService;
+            Sage.Designer.Model.IStatusBarService status = Status;
             if (_resizing != null && e.Button == MouseButtons.Left)
             {
                 var band = Bands().First(l => l.Item1 == _resizing);
@@ -122,7 +128,7 @@ namespace Sage.Designer
         protected override void OnMouseLeave(EventArgs e)
         {
             base.OnMouseLeave(e);
-            Sage.Designer.Model.IStatusBarService status = _outer.GetService(typeof(Sage.Reporting.Engine.UserInterface.IStatusBarService)) as Sage.Designer.Model.IStatusBarService;
+            Sage.Designer.Model.IStatusBarService status = Status;
             if (status != null)
             {
                 status.SetLocation(null, null);

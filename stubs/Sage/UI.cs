@@ -56,9 +56,10 @@ namespace Sage.UI
         {
             try
             {
-                if (ReadSetting() != _base)
+                Color read = ReadSetting();
+                if (read != _base)
                 {
-                    ColorSchemeBase = ReadSetting();
+                    ColorSchemeBase = read;
                 }
             }
             catch (Exception ex) when (ex is IOException || ex is System.Xml.XmlException)
