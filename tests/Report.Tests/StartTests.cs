@@ -11,6 +11,7 @@ using Sage.Reporting.Engine.UserInterface;
 using Sage.UI;
 using Xunit;
 using Resources = BririNo.Properties.Resources;
+using Timer = System.Windows.Forms.Timer;
 
 namespace Report.Tests
 {
@@ -64,6 +65,31 @@ namespace Report.Tests
             MainForm next = Program.Start(new string[0]);
             Assert.Equal(new Point(120, 80), next.Location);
             Assert.Equal(new Size(700, 500), next.Size);
+        }
+
+        [Fact]
+        public void ExitFromTheFirstOfTwoWindowsAfterADialogEndsTheLoop()
+        {
+            MainForm first = Program.Start(new[] { "-F" + WriteReport("One.rpx") });
+            Assert.NotSame(first, first.InvokeCommand(MainForm.Commands.RecentFile, WriteReport("Two.rpx")));
+            bool timedOut = false;
+            using (Timer job = new Timer { Interval = 100 }, guard = new Timer { Interval = 20000 })
+            {
+                job.Tick += (s, e) =>
+                {
+                    job.Stop();
+                    Answer(() => { Click(first, "About"); return 0; }, d => DialogResult.OK);
+                    Click(first, MainForm.Commands.Exit);
+                };
+                guard.Tick += (s, e) => { timedOut = true; Application.ExitThread(); };
+                job.Start();
+                guard.Start();
+                WindowTrackerForm.Active.Run();
+            }
+
+            Assert.False(timedOut);
+            Assert.Single(Dialogs);
+            Assert.Empty(WindowTrackerForm.Active.Forms);
         }
 
         [Fact]

@@ -1271,7 +1271,7 @@ namespace BririNo
             if (WindowTrackerForm.Active.Forms.Count == 1 &&
                 WindowTrackerForm.Active.Forms[0]._bDesignerComponentsHidden)
             {
-                Close();
+                WindowTrackerForm.Active.Forms[0].Close();
             }
         }
 

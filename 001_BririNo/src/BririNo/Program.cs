@@ -31,7 +31,7 @@ namespace BririNo
 
                 if (Start(args) != null)
                 {
-                    Application.Run();
+                    WindowTrackerForm.Active.Run();
                 }
             }
         }

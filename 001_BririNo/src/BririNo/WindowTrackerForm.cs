@@ -17,6 +17,7 @@ namespace BririNo
         private readonly List<MainForm> _forms = new List<MainForm>();
         private readonly Dictionary<MainForm, IReportFile> _files = new Dictionary<MainForm, IReportFile>();
         private readonly Dictionary<MainForm, FileStream> _locks = new Dictionary<MainForm, FileStream>();
+        private bool _running;
 
         public static WindowTrackerForm Active
         {
@@ -26,6 +27,17 @@ namespace BririNo
         public List<MainForm> Forms
         {
             get { return _forms; }
+        }
+
+        /// <summary>
+        /// Runs the message loop until the last window closes. Application.MessageLoop can't tell,
+        /// because Mono reports false once a modal dialog has run.
+        /// </summary>
+        public void Run()
+        {
+            _running = true;
+            Application.Run();
+            _running = false;
         }
 
         public MainForm CreateForm()
@@ -137,7 +149,7 @@ namespace BririNo
         private void Forget(MainForm form)
         {
             Release(form);
-            if (_forms.Remove(form) && _forms.Count == 0 && Application.MessageLoop)
+            if (_forms.Remove(form) && _forms.Count == 0 && _running)
             {
                 Application.ExitThread();
             }
