@@ -239,7 +239,7 @@ namespace DevComponents.DotNetBar
             }
         }
 
-        /// <summary>Saves which bars and bar items are visible.</summary>
+        /// <summary>Saves which bars are visible; the items' visibility is the program's own.</summary>
         public void SaveLayout(string fileName)
         {
             XmlDocument doc = new XmlDocument();
@@ -248,10 +248,6 @@ namespace DevComponents.DotNetBar
             foreach (Bar bar in _bars)
             {
                 AddLayout(root, "bar", bar.Name, bar.Visible);
-                foreach (BaseItem item in bar.Items)
-                {
-                    AddLayout(root, "item", item.Name, item.Visible);
-                }
             }
             doc.Save(fileName);
         }
@@ -275,10 +271,6 @@ namespace DevComponents.DotNetBar
                 if (node.Name == "bar" && _bars.Contains(name))
                 {
                     _bars[name].Visible = visible;
-                }
-                else if (node.Name == "item" && _items.Contains(name))
-                {
-                    _items[name].Visible = visible;
                 }
             }
         }

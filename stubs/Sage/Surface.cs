@@ -420,7 +420,15 @@ namespace Sage.Reporting.Engine.UserInterface
                     {
                         ActualReport = _report;
                         IsPreview = true;
-                        Render(null);
+                        try
+                        {
+                            Render(null);
+                        }
+                        catch (OperationCanceledException)
+                        {
+                            Execute(Commands.Designer, null);
+                            throw;
+                        }
                     }
                     return true;
                 case Commands.Print:

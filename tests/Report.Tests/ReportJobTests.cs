@@ -123,7 +123,8 @@ namespace Report.Tests
         [Fact]
         public void PreviewRendersPagesAndHidesDesignCommands()
         {
-            MainForm form = Program.Start(new[] { "-F" + WriteReport("Long.rpx", "<section name=\"Detail\" height=\"25\" />") });
+            string report = WriteReport("Long.rpx", "<section name=\"Detail\" height=\"25\" />");
+            MainForm form = Program.Start(new[] { "-F" + report });
             bool viewEnabledWhileRendering = true;
             Surface(form).ExecutionEngineStateChanged += (s, e) => viewEnabledWhileRendering &= Item(form, MainForm.Commands.View).Enabled;
 
@@ -137,6 +138,12 @@ namespace Report.Tests
             Assert.Equal("25.00 in", Item(form, MainForm.Commands.StatusTotalSectionHeight).Text);
 
             Click(form, MainForm.Commands.Designer);
+            Assert.True(Item(form, MainForm.Commands.Edit).Visible);
+
+            // Closing from the preview saves a layout; the next report still gets its menus.
+            Click(form, MainForm.Commands.Preview);
+            Click(form, MainForm.Commands.Close);
+            form.InvokeCommand(MainForm.Commands.RecentFile, report);
             Assert.True(Item(form, MainForm.Commands.Edit).Visible);
         }
 
@@ -217,6 +224,7 @@ namespace Report.Tests
             Assert.True(cancelShown);
             Assert.Empty(Dialogs);
             Assert.Equal("Status.rpx - \"Status\" - " + Resources.ProgramName, form.Text);
+            Assert.False(Surface(form).IsPreview);
             Assert.False(Item(form, MainForm.Commands.Cancel).Visible);
         }
     }
