@@ -157,6 +157,7 @@ namespace Sage.Reporting.Engine.UserInterface
     {
         private readonly ComboBox _sources = new ComboBox { Dock = DockStyle.Top, DropDownStyle = ComboBoxStyle.DropDownList };
         private readonly TreeView _tree = new TreeView { Dock = DockStyle.Fill, HideSelection = false };
+        private static List<string> _selectionSubset;
         private IDataProvider _provider;
 
         public event EventHandler NewClicked, OpenClicked, DeleteClicked, PrintClicked, PreviewClicked, DataSourcesClicked, DataProviderChanged;
@@ -182,8 +183,33 @@ namespace Sage.Reporting.Engine.UserInterface
             strip.Items.Add(new ToolStripButton(text, null, (s, e) => handler()?.Invoke(this, EventArgs.Empty)) { Name = text });
         }
 
-        /// <summary>The data sources offered; all registered ones when it names none of them.</summary>
-        public List<string> DataSourceSelectionSubset { get; set; }
+        /// <summary>The data sources offered, the same in every window; all registered ones when it names none of them.</summary>
+        public List<string> DataSourceSelectionSubset
+        {
+            get { return _selectionSubset; }
+            set { _selectionSubset = value; }
+        }
+
+        /// <summary>
+        /// Each time it is shown, the folder is read again and the Data sources button follows
+        /// DataSourceEditing; a window's explorer that was never initialized is initialized then.
+        /// </summary>
+        protected override void OnVisibleChanged(EventArgs e)
+        {
+            base.OnVisibleChanged(e);
+            if (Visible)
+            {
+                Controls.OfType<ToolStrip>().Single().Items["Data sources"].Visible = new Settings().DataSourceEditing;
+                if (_sources.Items.Count == 0)
+                {
+                    Initialize(DataProvider);
+                }
+                else
+                {
+                    ListReports();
+                }
+            }
+        }
 
         public string DataProvider
         {

@@ -79,6 +79,7 @@ namespace Report.Tests
                 MainForm form = Program.Start(new string[0]);
                 Assert.False(Item(form, MainForm.Commands.DataSources).Visible);
                 Assert.False(Get<PanelEx>(Get<StartupPage>(form, "startupPage"), "configureDataSourcesStartItem").Visible);
+                Assert.False(form.fileExplorer.Controls.OfType<ToolStrip>().Single().Items["Data sources"].Available);
             }
             finally
             {

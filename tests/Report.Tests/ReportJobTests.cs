@@ -164,6 +164,22 @@ namespace Report.Tests
         }
 
         [Fact]
+        public void TheExplorerListsReportsSavedSinceAndAnotherWindowsExplorerOffersTheSources()
+        {
+            MainForm first = Program.Start(new string[0]);
+            string one = WriteReport("One.rpx");
+            first.InvokeCommand(MainForm.Commands.RecentFile, one);
+            Click(first, MainForm.Commands.Close);
+            Assert.Equal("One.rpx", first.fileExplorer.Controls.OfType<TreeView>().Single().Nodes[0].Text);
+
+            first.InvokeCommand(MainForm.Commands.RecentFile, one);
+            MainForm second = (MainForm)first.InvokeCommand(MainForm.Commands.RecentFile, WriteReport("Two.rpx"));
+            Click(first, MainForm.Commands.WindowClose);
+            Click(second, MainForm.Commands.Close);
+            Assert.Equal("Reports", second.fileExplorer.Controls.OfType<ComboBox>().Single().SelectedItem);
+        }
+
+        [Fact]
         public void CloseAsksAboutChangesAndACancelKeepsTheReport()
         {
             string old = Path.Combine(Folder, "Reports", "Changed.rdf");
