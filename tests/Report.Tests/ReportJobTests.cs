@@ -148,17 +148,18 @@ namespace Report.Tests
         }
 
         [Fact]
-        public void PrintFromTheCommandLinePrintsAndClosesAndTheExplorerPrintPreviews()
+        public void PrintWritesThePagesOfTheReportThatThePrintSwitchOpensAndTheExplorerPrintPreviews()
         {
             string printed = Path.Combine(Path.GetTempPath(), "Printed", "Printable-1.png");
             File.Delete(printed);
             string report = WriteReport("Printable.rpx");
 
-            Assert.Null(Program.Start(new[] { "-P" + report }));
+            MainForm form = Program.Start(new[] { "-P" + report });
+            Assert.False(File.Exists(printed));
+            Click(form, MainForm.Commands.Print);
             Assert.True(File.Exists(printed));
-            Assert.Empty(WindowTrackerForm.Active.Forms);
 
-            MainForm form = Program.Start(new string[0]);
+            Click(form, MainForm.Commands.Close);
             ClickExplorer(form, "Printable.rpx", "Print");
             Assert.True(Surface(form).IsPreview);
         }

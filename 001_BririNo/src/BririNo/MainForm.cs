@@ -456,9 +456,8 @@ namespace BririNo
         /// <summary>
         /// Applies a command line to this window, whether it came from startup or from another
         /// copy. Switches run in the order given, so an environment switch only changes the
-        /// provider chosen by a library switch that comes before it. A bare argument or a filename
-        /// switch sets the report to open, and a print switch the report to print; when several
-        /// appear, the last one wins.
+        /// provider chosen by a library switch that comes before it. A bare argument, or a filename
+        /// or print switch, sets the report to open; when several appear, the last one wins.
         /// Returns false only when the new-report wizard is cancelled.
         /// </summary>
         internal bool ProcessCommandLine(string[] args)
@@ -467,7 +466,6 @@ namespace BririNo
             IDataProvider commandLineDataProvider = null;
             bool showSplashScreen = false;
             bool payNow = false;
-            bool print = false;
             string strFilename = string.Empty;
 
             // A single argument of the form "@path" is replaced by the contents of that file,
@@ -576,7 +574,6 @@ namespace BririNo
                         case CommandLineOption.Filename:
                         case CommandLineOption.Print:
                             strFilename = strArg.Substring(2);
-                            print = option == CommandLineOption.Print;
 
                             break;
 
@@ -622,20 +619,14 @@ namespace BririNo
                 else
                 {
                     strFilename = strArg;
-                    print = false;
                 }
             }
 
             // The file is opened only after every switch has been read, so provider and alias
             // switches apply no matter where the filename appears. OpenFile may return a different
             // window, or null when the file is locked, and that decides which window is brought to
-            // the front. A file to print is printed in its own window, which then closes.
-            if (print)
-            {
-                designSurface.InvokeCommand(DesignSurface.Commands.Print, strFilename);
-                formToShow = null;
-            }
-            else if (!String.IsNullOrEmpty(strFilename))
+            // the front.
+            if (!String.IsNullOrEmpty(strFilename))
             {
                 IReportFile reportFile = ReportFileIOFactory.CreateReportFile(strFilename, commandLineDataProvider);
                 formToShow = OpenFile(commandLineDataProvider, showSplashScreen, reportFile);
