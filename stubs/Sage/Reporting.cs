@@ -269,7 +269,7 @@ namespace Sage.Reporting.Model
 
         public ReportInformation GetInformation(string fileName)
         {
-            return new ReportInformation(Sage.Xml.ReportXml.Load(fileName).Attributes);
+            return Sage.Reporting.Engine.BatchReportFile.IsBatchReport(fileName) ? null : new ReportInformation(Sage.Xml.ReportXml.Load(fileName).Attributes);
         }
     }
 

@@ -43,7 +43,10 @@ namespace Sage.UI
             if (ui != null && File.Exists(config))
             {
                 _watcher = new FileSystemWatcher(Path.GetDirectoryName(config), Path.GetFileName(config)) { EnableRaisingEvents = true };
-                _watcher.Changed += (s, e) => ui.Post(state => ReadConfigFile(), null);
+                FileSystemEventHandler read = (s, e) => ui.Post(state => ReadConfigFile(), null);
+                _watcher.Changed += read;
+                _watcher.Created += read;
+                _watcher.Renamed += (s, e) => read(s, e);
             }
         }
 

@@ -200,7 +200,8 @@ namespace Report.Tests
         public void DeleteRefusesFixedReportsAndDeletesOthersOnceConfirmed()
         {
             string fixedReport = WriteReport("Fixed.rpx", "<attribute name=\"Fixed\" value=\"true\" />");
-            string plain = WriteReport("Plain.rpx");
+            string plain = WriteReport("Plain.rpx"), batch = Path.Combine(Folder, "Reports", "Month.rbx");
+            File.WriteAllText(batch, "Plain.rpx\n");
             MainForm form = Program.Start(new string[0]);
 
             Answer(() => { ClickExplorer(form, "Fixed.rpx", "Delete"); return 0; }, d => DialogResult.OK);
@@ -211,6 +212,10 @@ namespace Report.Tests
             Assert.Equal(string.Format(Resources.QuestionConfirmDeleteFile, "Plain.rpx"), Dialogs.Last());
             Assert.False(File.Exists(plain));
             Assert.DoesNotContain(form.fileExplorer.Controls.OfType<TreeView>().Single().Nodes.Cast<TreeNode>(), n => n.Text == "Plain.rpx");
+
+            Answer(() => { ClickExplorer(form, "Month.rbx", "Delete"); return 0; }, d => DialogResult.Yes);
+            Assert.Equal(string.Format(Resources.QuestionConfirmDeleteFile, "Month.rbx"), Dialogs.Last());
+            Assert.False(File.Exists(batch));
         }
 
         [Fact]
