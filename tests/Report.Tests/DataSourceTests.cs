@@ -103,6 +103,9 @@ namespace Report.Tests
             Assert.Same(DataSourceRegistry.Current["Nice"], Surface(form).Report.DataProviderInstance);
             Assert.Equal("Reports", DataSourceRegistry.Current["Nice"].Configuration);
             Assert.Null(Sage.Reporting.Engine.Model.Report.OverrideDataProviderInstance);
+
+            Assert.Throws<FileNotFoundException>(() => form.ProcessCommandLine(new[] { "-LLost;" + Provider + ";Reports", "-F" + Path.Combine(Folder, "Reports", "None.rpx") }));
+            Assert.Null(Sage.Reporting.Engine.Model.Report.OverrideDataProviderInstance);
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using BririNo;
 using DevComponents.DotNetBar;
@@ -148,7 +149,7 @@ namespace Report.Tests
         }
 
         [Fact]
-        public void PrintWritesThePagesOfTheReportThatThePrintSwitchOpensAndTheExplorerPrintPreviews()
+        public void PrintWritesThePagesOfTheReportThatThePrintSwitchOpensOrTheExplorerSelects()
         {
             string printed = Path.Combine(Path.GetTempPath(), "Printed", "Printable-1.png");
             File.Delete(printed);
@@ -160,8 +161,11 @@ namespace Report.Tests
             Assert.True(File.Exists(printed));
 
             Click(form, MainForm.Commands.Close);
+            File.Delete(printed);
             ClickExplorer(form, "Printable.rpx", "Print");
-            Assert.True(Surface(form).IsPreview);
+            Assert.True(File.Exists(printed));
+            Assert.False(Surface(form).IsPreview);
+            Assert.Same(form, WindowTrackerForm.Active.Forms.Single());
         }
 
         [Fact]
@@ -190,8 +194,14 @@ namespace Report.Tests
             Answer(() => { Click(form, MainForm.Commands.Close); return 0; }, d => DialogResult.Cancel);
             Assert.True(Surface(form).Visible);
 
+            // Closing the window and cancelling the prompt keeps it findable by later copies.
+            object program = typeof(MainForm).GetField("ProgramID", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            MethodInfo getProp = typeof(MainForm).GetNestedType("Win32", BindingFlags.NonPublic).GetMethod("GetProp");
+            Answer(() => { form.Close(); return 0; }, d => DialogResult.Cancel);
+            Assert.Equal(form.Handle, getProp.Invoke(null, new[] { form.Handle, program }));
+
             Answer(() => { Click(form, MainForm.Commands.WindowClose); return 0; }, d => DialogResult.No);
-            Assert.Equal(2, Dialogs.Count);
+            Assert.Equal(3, Dialogs.Count);
             Assert.False(Surface(form).Visible);
             Assert.Null(Surface(form).Report);
         }

@@ -65,6 +65,19 @@ namespace Report.Tests
             MainForm next = Program.Start(new string[0]);
             Assert.Equal(new Point(120, 80), next.Location);
             Assert.Equal(new Size(700, 500), next.Size);
+
+            // A shared folder that can't be created gives no path, not one in the working folder.
+            string shared = Sage.Utils.Folders.SBDFolder;
+            Sage.Utils.Folders.SBDFolder = Path.Combine(Folder, "DataSources.xml", "Shared");
+            try
+            {
+                Assert.Equal(string.Empty, Sage.Utils.Folders.GetSageDesktopFolder("Sub"));
+                Assert.False(Directory.Exists("Sub"));
+            }
+            finally
+            {
+                Sage.Utils.Folders.SBDFolder = shared;
+            }
         }
 
         [Fact]

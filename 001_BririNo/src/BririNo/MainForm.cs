@@ -305,7 +305,7 @@ namespace BririNo
             Win32.COPYDATASTRUCT stData = new Win32.COPYDATASTRUCT
             {
                 dwData = IntPtr.Zero,
-                cbData = strArgs.Length,
+                cbData = Encoding.Default.GetByteCount(strArgs),
                 lpData = buffer
             };
             Win32.SendMessage(ExistingInstanceHandle, Win32.WM_COPYDATA, IntPtr.Zero, ref stData);
@@ -333,10 +333,10 @@ namespace BririNo
 
                 if (stData.cbData > 0)
                 {
-                    // The payload is read as ANSI text and cut to cbData characters, matching how
+                    // The payload is read as cbData bytes of ANSI text, matching how
                     // SendMessageToRunning packs it. Arguments come joined by '|', so "-Fa.rpt|-P"
                     // is split back into two arguments.
-                    strRawCommandLine = Marshal.PtrToStringAnsi(stData.lpData).Substring(0, stData.cbData);
+                    strRawCommandLine = Marshal.PtrToStringAnsi(stData.lpData, stData.cbData);
                 }
 
                 if (!string.IsNullOrEmpty(strRawCommandLine))
@@ -804,9 +804,10 @@ namespace BririNo
                     Sage.Reporting.Engine.Model.Report.OverrideDataProviderInstance = dataProvider;
                 }
 
-                // If the surface aborts a load, the handler closes this window's report through
-                // Close_Click.
-                formToShow.designSurface.LoadAbort += designSurface_LoadAbort;
+                // If the surface aborts a load, the handler closes the loading window's report
+                // through Close_Click. It is added once per window.
+                formToShow.designSurface.LoadAbort -= formToShow.designSurface_LoadAbort;
+                formToShow.designSurface.LoadAbort += formToShow.designSurface_LoadAbort;
                 try
                 {
                     // Files in the older designer format go through Import, and everything else
@@ -818,10 +819,6 @@ namespace BririNo
                     else
                     {
                         formToShow.designSurface.InvokeCommand(DesignSurface.Commands.Open, reportFile);
-                    }
-                    if (forceDataProvider)
-                    {
-                        Sage.Reporting.Engine.Model.Report.OverrideDataProviderInstance = null;
                     }
                     // FileExtensions[6] is the extension treated as a package. For such a file a
                     // missing Report alone does not count as a failed load.
@@ -843,7 +840,7 @@ namespace BririNo
                         throw new OperationCanceledException();
                     }
                     
-                    dotNetBarManager.Items[Commands.WindowClose].Enabled = true;
+                    formToShow.dotNetBarManager.Items[Commands.WindowClose].Enabled = true;
                     formToShow.Show();
                     formToShow.ShowDesignComponents(true);
 
@@ -866,6 +863,13 @@ namespace BririNo
                     else
                         Close_Click();
                     throw;
+                }
+                finally
+                {
+                    if (forceDataProvider)
+                    {
+                        Sage.Reporting.Engine.Model.Report.OverrideDataProviderInstance = null;
+                    }
                 }
             }
             else
@@ -997,7 +1001,7 @@ namespace BririNo
         private void Form_Load(object sender, EventArgs e)
         {
             // Publishes this window's handle as a window property keyed by ProgramID, so that
-            // later copies can find it in GetRunningInstance. OnClosing removes the property
+            // later copies can find it in GetRunningInstance. OnClosed removes the property
             // again. If the property cannot be set, loading stops with an exception.
             if (Win32.SetProp(this.Handle, ProgramID, (int)this.Handle) == 0)
             {
@@ -1391,6 +1395,7 @@ namespace BririNo
                         }
 
                         EnsureVisible();
+                        key.Close();
                     }
                 }
 
@@ -1927,7 +1932,6 @@ namespace BririNo
                 else
                 {
                     this.SaveSettings(true);
-                    Win32.RemoveProp(this.Handle, ProgramID);
                 }
                 base.OnClosing(e);
             }
@@ -1940,6 +1944,7 @@ namespace BririNo
 
         protected override void OnClosed(EventArgs e)
         {
+            Win32.RemoveProp(this.Handle, ProgramID);
             ((IRefreshUI)designSurface).RemoveDotNetBarManager(dotNetBarManager);
 
             Sage.UI.StandardForm.UnregisterDotNetBarManager(dotNetBarManager);
@@ -2120,7 +2125,8 @@ namespace BririNo
                 }
                 form.designSurface.InvokeCommand(DesignSurface.Commands.Print, null);
 
-                if (!form.IsDisposed)
+                // A window opened for the print closes again; this window, reused, stays.
+                if (!form.IsDisposed && form != this)
                     WindowTrackerForm.Active.Close(form);
             }
         }
@@ -2381,7 +2387,7 @@ namespace BririNo
                 string strFilename = fileExplorer.GetSelectedFile();
                 if (strFilename != null)
                 {
-                    designSurface.InvokeCommand(DesignSurface.Commands.Preview, strFilename);
+                    designSurface.InvokeCommand(DesignSurface.Commands.Print, strFilename);
                 }
             }
             catch (Exception ex)

@@ -19,9 +19,13 @@ namespace Sage.Utils
         public static string GetSageDesktopFolder( string folder )
         {
             string	path;
-            // If folder is a rooted path, Path.Combine ignores the base and returns folder, so the
+            // When the desktop folder can't be created, String.Empty is returned here too. If
+            // folder is a rooted path, Path.Combine ignores the base and returns folder, so the
             // created directory can lie outside the desktop folder.
-            path = System.IO.Path.Combine(GetSageDesktopFolder(),folder );
+            path = GetSageDesktopFolder();
+            if ( path.Length == 0 )
+                return path;
+            path = System.IO.Path.Combine(path,folder );
             if (! Directory.Exists( path ) )
                 Directory.CreateDirectory( path );
 
