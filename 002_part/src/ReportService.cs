@@ -117,12 +117,16 @@ public class ReportService :
 
         svc.Load( filename );
         string strName = System.IO.Path.GetTempFileName();
-        svc.Run( type, strName, ExportFlags.HtmlNoImageRepository );
+        try
+        {
+            svc.Run( type, strName, ExportFlags.HtmlNoImageRepository );
 
-        byte[] contents = ConvertFile( strName );
-        System.IO.File.Delete( strName );
-
-        return contents;
+            return ConvertFile( strName );
+        }
+        finally
+        {
+            System.IO.File.Delete( strName );
+        }
     }
 
     private string BuildPath( IDataProvider dataSource, string path )
