@@ -195,10 +195,9 @@ namespace Report.Tests
             Assert.True(Surface(form).Visible);
 
             // Closing the window and cancelling the prompt keeps it findable by later copies.
-            object program = typeof(MainForm).GetField("ProgramID", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
             MethodInfo getProp = typeof(MainForm).GetNestedType("Win32", BindingFlags.NonPublic).GetMethod("GetProp");
             Answer(() => { form.Close(); return 0; }, d => DialogResult.Cancel);
-            Assert.Equal(form.Handle, getProp.Invoke(null, new[] { form.Handle, program }));
+            Assert.Equal(form.Handle, getProp.Invoke(null, new object[] { form.Handle, MainForm.ProgramID }));
 
             Answer(() => { Click(form, MainForm.Commands.WindowClose); return 0; }, d => DialogResult.No);
             Assert.Equal(3, Dialogs.Count);

@@ -71,8 +71,8 @@ namespace Report.Tests
             Sage.Utils.Folders.SBDFolder = Path.Combine(Folder, "DataSources.xml", "Shared");
             try
             {
-                Assert.Equal(string.Empty, Sage.Utils.Folders.GetSageDesktopFolder("Sub"));
-                Assert.False(Directory.Exists("Sub"));
+                Assert.Equal(string.Empty, Sage.Utils.Folders.GetSageDesktopFolder(Path.GetFileName(Folder)));
+                Assert.False(Directory.Exists(Path.GetFileName(Folder)));
             }
             finally
             {
