@@ -31,6 +31,8 @@ namespace DevComponents.DotNetBar
         public bool BeginGroup { get; set; }
         public SubItemsCollection SubItems { get; private set; }
         internal DotNetBarManager Manager { get; set; }
+        /// <summary>The separator that a BeginGroup item's strip stands behind; hidden with the item.</summary>
+        internal ToolStripSeparator Separator { get; set; }
 
         public string Text
         {
@@ -41,7 +43,7 @@ namespace DevComponents.DotNetBar
         public bool Visible
         {
             get { return _visible; }
-            set { _visible = value; if (_strip != null) _strip.Available = value; }
+            set { _visible = value; if (_strip != null) _strip.Available = value; if (Separator != null) Separator.Available = value; }
         }
 
         public bool Enabled
@@ -267,7 +269,7 @@ namespace DevComponents.DotNetBar
         {
             if (item.BeginGroup && index > 0)
             {
-                target.Insert(index++, new ToolStripSeparator());
+                target.Insert(index++, item.Separator = new ToolStripSeparator { Available = item.Visible });
             }
             target.Insert(index, item.Strip);
         }
