@@ -242,10 +242,10 @@ namespace DevComponents.DotNetBar
             if (_items.Remove(item) && item.Strip.Owner != null)
             {
                 ToolStripItemCollection owner = item.Strip.Owner.Items;
-                int at = owner.IndexOf(item.Strip);
-                if (item.BeginGroup && at > 0 && owner[at - 1] is ToolStripSeparator)
+                if (item.Separator != null)
                 {
-                    owner.RemoveAt(at - 1);
+                    owner.Remove(item.Separator);
+                    item.Separator = null;
                 }
                 owner.Remove(item.Strip);
             }
