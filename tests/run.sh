@@ -9,6 +9,6 @@ runner=${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools
 home=$(mktemp -d)
 export RUN_DIR=$home/reportservice PORT=${PORT:-18080}
 export REPORTSERVICE_URL=http://127.0.0.1:$PORT/ReportService.asmx
-trap 'bash 002_part/host/service.sh stop; rm -rf "$home"' EXIT
-bash 002_part/host/service.sh start
+trap 'bash host/service.sh stop; rm -rf "$home"' EXIT
+bash host/service.sh start
 HOME=$home timeout -k 5 900 mono --debug "$runner" tests/Report.Tests/bin/Debug/net48/Report.Tests.dll -parallel none -noshadow

@@ -88,7 +88,7 @@ namespace Report.Tests
         public void TheHostedServiceAnswersSoapAndFaults()
         {
             string folder = "soap-" + Guid.NewGuid().ToString("N");
-            string stored = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../002_part/src/Reports", folder);
+            string stored = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../src/ReportService/Reports", folder);
             try
             {
                 string descriptor = "<descriptor><DataSource><Name>Reports</Name></DataSource><Path>" + folder + "/a.rpx</Path>" +

@@ -4,7 +4,7 @@
 # usage: service.sh start|stop    PORT (default 18080), FASTCGI_PORT (default 19000), RUN_DIR
 set -euo pipefail
 here=$(cd "$(dirname "$0")" && pwd)
-app=$(cd "$here/../src" && pwd)
+app=$(cd "$here/../src/ReportService" && pwd)
 port=${PORT:-18080}
 fastcgi=${FASTCGI_PORT:-19000}
 run=${RUN_DIR:-/tmp/reportservice}
