@@ -464,7 +464,7 @@ namespace BririNo
         {
             MainForm formToShow = this;
             IDataProvider commandLineDataProvider = null;
-            bool showSplashScreen = false;
+            bool forceDataProvider = false;
             bool payNow = false;
             string strFilename = string.Empty;
 
@@ -518,9 +518,9 @@ namespace BririNo
                             string strLibName = strArg.Substring(2);
                             // The form "Nice name;Provider.Type;configuration" creates and
                             // registers a new provider. It also forces that provider onto the
-                            // opened report through showSplashScreen, which is passed to OpenFile
-                            // as forceDataProvider. With no ';' the text is looked up by name in
-                            // the registry instead.
+                            // opened report through forceDataProvider, which is passed to
+                            // OpenFile. With no ';' the text is looked up by name in the
+                            // registry instead.
                             if (strLibName.Contains(";"))
                             {
                                 int index = strLibName.IndexOf(';');
@@ -558,7 +558,7 @@ namespace BririNo
                                         commandLineDataProvider.Configuration = strConfiguration;
                                         commandLineDataProvider.Name = strNiceName;
                                         DataSourceRegistry.Current.Add(commandLineDataProvider);
-                                        showSplashScreen = true;
+                                        forceDataProvider = true;
                                     }
                                 }
 #endregion
@@ -629,7 +629,7 @@ namespace BririNo
             if (!String.IsNullOrEmpty(strFilename))
             {
                 IReportFile reportFile = ReportFileIOFactory.CreateReportFile(strFilename, commandLineDataProvider);
-                formToShow = OpenFile(commandLineDataProvider, showSplashScreen, reportFile);
+                formToShow = OpenFile(commandLineDataProvider, forceDataProvider, reportFile);
 
                 if (payNow)
                 {
@@ -679,8 +679,8 @@ namespace BririNo
         /// </summary>
         private static void SetAttributesFromCommandLine(IDataProvider dataProvider, string[] strParts)
         {
-            string S0 = strParts[0];
-            string S1 = (strParts.Length > 1) ? strParts[1] : "";
+            string attributeName = strParts[0];
+            string attributeValue = (strParts.Length > 1) ? strParts[1] : "";
 
             if (dataProvider.Attributes == null)
             {
@@ -688,17 +688,17 @@ namespace BririNo
             }
 
             IAttribute att;
-            if (dataProvider.Attributes.Contains(S0))
+            if (dataProvider.Attributes.Contains(attributeName))
             {
-                att = dataProvider.Attributes[S0];
+                att = dataProvider.Attributes[attributeName];
             }
             else
             {
-                att = new Sage.Query.Engine.Attribute {Name = S0};
+                att = new Sage.Query.Engine.Attribute {Name = attributeName};
                 dataProvider.Attributes.Add(att);
             }
 
-            att.Value = S1;
+            att.Value = attributeValue;
         }
 
         /// <summary>
@@ -718,10 +718,10 @@ namespace BririNo
                     ActiveDataProvider = dataProvider;
 
                     BringToFrontOfAll();
-                    object InvokeCommandResult = InvokeCommand(Commands.NewReport, new int[] { iGroup, iType });
-                    if (InvokeCommandResult is bool)
+                    object commandResult = InvokeCommand(Commands.NewReport, new int[] { iGroup, iType });
+                    if (commandResult is bool)
                     {
-                        bool invokeCommandCreate = (bool)InvokeCommandResult;
+                        bool invokeCommandCreate = (bool)commandResult;
                         if (invokeCommandCreate == false)
                         {
                             create = false;
@@ -736,11 +736,11 @@ namespace BririNo
                     formToShow.BringToFrontOfAll();
                     try
                     {
-                        object InvokeCommandResult = formToShow.InvokeCommand(Commands.NewReport,
+                        object commandResult = formToShow.InvokeCommand(Commands.NewReport,
                             new int[] { iGroup, iType });
-                        if (InvokeCommandResult is bool)
+                        if (commandResult is bool)
                         {
-                            bool invokeCommandCreate = (bool)InvokeCommandResult;
+                            bool invokeCommandCreate = (bool)commandResult;
                             if (invokeCommandCreate == false)
                             {
                                 formToShow.Close();
@@ -822,7 +822,7 @@ namespace BririNo
                     }
                     // FileExtensions[6] is the extension treated as a package. For such a file a
                     // missing Report alone does not count as a failed load.
-                    bool zipPak = reportFile.GetFileExtension().ToLower().IndexOf(
+                    bool isPackage = reportFile.GetFileExtension().ToLower().IndexOf(
                         FileTypeDetails.FileExtensions[6].ToLower()) >= 0;
                     IVFSProvider vfs = null;
                     IServiceProvider vfsServices = formToShow.designSurface.ActiveDataProvider as IServiceProvider;
@@ -834,7 +834,7 @@ namespace BririNo
                     // Without a virtual file store, a load that produced no report is turned into
                     // a cancellation. The catch blocks then close the new window, or reset this
                     // one, before passing the exception on.
-                    if ((vfs == null) && ((formToShow.designSurface.Report == null && !zipPak) ||
+                    if ((vfs == null) && ((formToShow.designSurface.Report == null && !isPackage) ||
                        (formToShow.designSurface.PrimaryReport == null)))
                     {
                         throw new OperationCanceledException();
@@ -1134,7 +1134,7 @@ namespace BririNo
 
         private void UpdateTitle(bool isPreview)
         {
-            StringBuilder sprivateTitle = new StringBuilder();
+            StringBuilder title = new StringBuilder();
 
             IReport report = isPreview ? designSurface.ActualReport : designSurface.Report;
 
@@ -1142,36 +1142,36 @@ namespace BririNo
             {
                 if (isPreview)
                 {
-                    sprivateTitle.AppendFormat("{0} -  ", Properties.Resources.PreviewTitle);
+                    title.AppendFormat("{0} -  ", Properties.Resources.PreviewTitle);
                 }
 
                 if (designSurface.ReportFileInstance != null)
                 {
                     try
                     {
-                        sprivateTitle.Append(designSurface.ReportFileInstance.GetFileName());
+                        title.Append(designSurface.ReportFileInstance.GetFileName());
                     }
                     catch (ArgumentException) { }
                 }
 
                 if (!string.IsNullOrEmpty(report.Name))
                 {
-                    if (sprivateTitle.Length > 0)
+                    if (title.Length > 0)
                     {
-                        sprivateTitle.Append(" - ");
+                        title.Append(" - ");
                     }
 
-                    sprivateTitle.AppendFormat("\"{0}\"", report.Name);
+                    title.AppendFormat("\"{0}\"", report.Name);
                 }
             }
 
-            if (sprivateTitle.Length > 0)
+            if (title.Length > 0)
             {
-                sprivateTitle.Append(" - ");
+                title.Append(" - ");
             }
-            sprivateTitle.Append(Properties.Resources.ProgramName);
+            title.Append(Properties.Resources.ProgramName);
 
-            this.Text = sprivateTitle.ToString();
+            this.Text = title.ToString();
         }
 
         private void dotNetBarManager_ItemClick(object sender, EventArgs e)
