@@ -526,26 +526,18 @@ namespace BririNo
                                 int index = strLibName.IndexOf(';');
                                 int index2 = strLibName.IndexOf(';', index + 1);
 
-                                #region Validate_Args
                                 // A value with only one ';' cannot be split into three parts, so
                                 // the switch is skipped.
                                 if (index == -1 || index2 == -1)
                                 {
                                     continue;
                                 }
-                                #endregion
 
                                 string strNiceName = strLibName.Substring(0, index).Trim();
                                 string strProviderName = strLibName.Substring(index + 1, index2 - (index + 1)).Trim();
                                 string strConfiguration = strLibName.Substring(index2 + 1).Trim();
 
-                                #region Get_SageReport_Type
-
                                 Type type = TypeHelper.GetType(strProviderName);
-
-                                #endregion
-
-                                #region Create_And_Register
 
                                 // The named type must exist and must implement IDataProvider.
                                 // Otherwise nothing is registered and commandLineDataProvider
@@ -561,7 +553,6 @@ namespace BririNo
                                         forceDataProvider = true;
                                     }
                                 }
-#endregion
                             }
                             else
                             {
