@@ -712,8 +712,7 @@ namespace BririNo
                     object commandResult = InvokeCommand(Commands.NewReport, new int[] { iGroup, iType });
                     if (commandResult is bool)
                     {
-                        bool invokeCommandCreate = (bool)commandResult;
-                        if (invokeCommandCreate == false)
+                        if ((bool)commandResult == false)
                         {
                             create = false;
                         }
@@ -731,8 +730,7 @@ namespace BririNo
                             new int[] { iGroup, iType });
                         if (commandResult is bool)
                         {
-                            bool invokeCommandCreate = (bool)commandResult;
-                            if (invokeCommandCreate == false)
+                            if ((bool)commandResult == false)
                             {
                                 formToShow.Close();
                                 formToShow = null;
@@ -771,8 +769,7 @@ namespace BririNo
             {
                 if (reportFile.CanLock())
                 {
-                    string lockingUserName = "";
-                    lockingUserName = WindowTrackerForm.Active.GetLockingUserName(reportFile.GetFullFileName());
+                    string lockingUserName = WindowTrackerForm.Active.GetLockingUserName(reportFile.GetFullFileName());
 
                     if (!string.IsNullOrEmpty(lockingUserName))
                     {
@@ -1549,15 +1546,14 @@ namespace BririNo
 
         private void designSurface_DesignScaleChanged(object sender, EventArgs e)
         {
-            double zoom = Math.Round((double)(designSurface.DesignScale * 100f), 0);
+            double zoom = Math.Round(designSurface.DesignScale * 100f, 0);
             zoomSlider.Value = (int)zoom;
         }
 
         private void UpdateStatusZoomLabel()
         {
             BaseItem item = dotNetBarManager.GetItem(Commands.StatusLabelZoom);
-            string zoomText = string.Format("{0}%", zoomSlider.Value);
-            item.Text = zoomText;
+            item.Text = string.Format("{0}%", zoomSlider.Value);
         }
 
         private void UpdateStatusLocked()
@@ -1689,9 +1685,9 @@ namespace BririNo
                 return;
             }
 
-            foreach (object subItem in recentFiles.SubItems)
+            foreach (ButtonItem subItem in recentFiles.SubItems)
             {
-                ((ButtonItem)subItem).Click -= RecentFileButton_Click;
+                subItem.Click -= RecentFileButton_Click;
             }
 
             IRefreshUI refreshUI = designSurface;
@@ -1699,9 +1695,9 @@ namespace BririNo
             {
                 refreshUI.BuildRecentFiles(dotNetBarManager);
 
-                foreach (object subItem in recentFiles.SubItems)
+                foreach (ButtonItem subItem in recentFiles.SubItems)
                 {
-                    ((ButtonItem)subItem).Click += RecentFileButton_Click;
+                    subItem.Click += RecentFileButton_Click;
                 }
             }
         }
@@ -1717,7 +1713,7 @@ namespace BririNo
 
         private object RecentFile_Click(object args)
         {
-            MainForm form = RecentFile_ClickWorker(args) as MainForm;
+            MainForm form = RecentFile_ClickWorker(args);
             if (form != null)
             {
                 form.Show();
@@ -1726,7 +1722,7 @@ namespace BririNo
             return form;
         }
 
-        private object RecentFile_ClickWorker(object args)
+        private MainForm RecentFile_ClickWorker(object args)
         {
             IReportFile reportFile = ReportFileIOFactory.CreateReportFile(args as string, fileExplorer.DataProviderInstance);
             return OpenFile(ActiveDataProvider, false, reportFile);
@@ -2109,7 +2105,7 @@ namespace BririNo
             }
             else
             {
-                MainForm form = RecentFile_ClickWorker(args) as MainForm;
+                MainForm form = RecentFile_ClickWorker(args);
                 if (form == null)
                 {
                     return;
@@ -2132,7 +2128,7 @@ namespace BririNo
                 }
                 else
                 {
-                    MainForm form = RecentFile_ClickWorker(args) as MainForm;
+                    MainForm form = RecentFile_ClickWorker(args);
                     if (form == null)
                     {
                         return;
@@ -2863,8 +2859,7 @@ namespace BririNo
                 LabelItem item = dotNetBarManager.GetItem(Commands.StatusPageLabel, true) as LabelItem;
                 if (item != null)
                 {
-                    string strPageCount = string.Format(Properties.Resources.PageNofM, _iCurrentPageCount, _iPageCount);
-                    item.Text = strPageCount;
+                    item.Text = string.Format(Properties.Resources.PageNofM, _iCurrentPageCount, _iPageCount);
                 }
             }
         }
