@@ -152,8 +152,7 @@ public class ReportService :
     }
     private IDataProvider GetDataSource( DataSource dataSource )
     {
-        IDataProvider prov = Sage.Query.Engine.DataSourceRegistry.Current[ dataSource.Name ];
-        return prov;
+        return Sage.Query.Engine.DataSourceRegistry.Current[ dataSource.Name ];
     }
 
     /// <summary>
@@ -173,11 +172,9 @@ public class ReportService :
                 {
                     byte[] buffer = new byte[8192];
                     System.IO.Stream outStream = ms;
-                    long lTotal = 0;
                     while ( true )
                     {
                         int num = fileRead.Read( buffer, 0, buffer.Length );
-                        lTotal += num;
                         if ( num == 0 )
                         {
                             break;
