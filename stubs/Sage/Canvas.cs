@@ -136,15 +136,15 @@ namespace Sage.Designer
             }
         }
 
-        /// <summary>One printed page (10 units tall) as an image, at 50 pixels a unit.</summary>
+        /// <summary>One printed page as an image, at 50 pixels a unit.</summary>
         internal Bitmap DrawPage(List<Section> sections, int page)
         {
-            const float scale = 50f, pageHeight = 10f;
-            Bitmap image = new Bitmap((int)(Sage.Xml.ReportXml.Width(Report) * scale), (int)(pageHeight * scale));
+            const float scale = 50f;
+            Bitmap image = new Bitmap((int)(Sage.Xml.ReportXml.Width(Report) * scale), (int)(Outer.PageHeight * scale));
             using (Graphics g = Graphics.FromImage(image))
             {
                 g.Clear(Color.White);
-                float y = -(page - 1) * pageHeight * scale;
+                float y = -(page - 1) * Outer.PageHeight * scale;
                 foreach (Section section in sections)
                 {
                     float height = section.Dimension.Height * scale;

@@ -70,14 +70,14 @@ namespace Sage.Query.Engine.Model.DataProvider
         {
             if (serviceType == typeof(IMenuConfiguration))
             {
-                return Attributes.Contains(IMenuConfigurationNames.HelpLinks) ? this : null;
+                return Attributes.Contains(MenuConfigurationNames.HelpLinks) ? this : null;
             }
             return serviceType.IsInstanceOfType(this) ? this : null;
         }
 
         public IMenuItem[] GetAdditionalMenuItems(MenuType type)
         {
-            return Convert.ToString(Attributes[IMenuConfigurationNames.HelpLinks].Value)
+            return Convert.ToString(Attributes[MenuConfigurationNames.HelpLinks].Value)
                 .Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries)
                 .Select(link => link.Split(new[] { '=' }, 2))
                 .Select(parts => (IMenuItem)new LinkMenuItem(parts[0], parts.Length > 1 ? parts[1] : parts[0]))
@@ -245,7 +245,7 @@ namespace Sage.Query.Engine
 
     public enum MenuType { HelpMenu }
 
-    internal static class IMenuConfigurationNames
+    internal static class MenuConfigurationNames
     {
         public const string HelpLinks = "HelpLinks";
     }

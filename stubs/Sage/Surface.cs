@@ -143,7 +143,7 @@ namespace Sage.Reporting.Engine.UserInterface
         }
 
         /// <summary>Pages are this tall, in the report's units.</summary>
-        private const float PageHeight = 10f;
+        internal const float PageHeight = 10f;
         private static bool _inBeforeHandler;
         private readonly Dictionary<Type, object> _services = new Dictionary<Type, object>();
         private readonly List<DotNetBarManager> _managers = new List<DotNetBarManager>();
